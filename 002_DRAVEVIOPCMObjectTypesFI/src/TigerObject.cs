@@ -1,0 +1,363 @@
+using System;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Resources;
+
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Nso;
+using DRAVEVIO.PCM.PCMInterfaces.Science;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.Data.ConnectionDescriptor;
+using DRAVEVIO.PCM.Utility.Logging;
+using DRAVEVIO.PCM.Kernel;
+using DictionaryGUIDVerb = System.Collections.Generic.Dictionary<System.Guid, DRAVEVIO.PCM.PCMInterfaces.PCMVerb>;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
+using DRAVEVIO.FI.ObjectTypeCommon_2_0;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+
+using DRAVEVIO.PCM.PCMInterfaces.IOP;
+using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Iop;
+using DRAVEVIO.PCM.Kernel.Framework.IED.Comm.Interpretation;
+using DRAVEVIO.PCM.PCMConfigurationWizard;
+using DRAVEVIO.FI.ObjectTypeCommon;
+using DRAVEVIO.FI.NSORelations;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.Kernel.Data.Connectivity.Db4o.DataPort;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.GDEInterfaces.GDECapability;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.BinaryExchange.Generic;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.InformationServiceDataManager.Data;
+
+using DRAVEVIO.FI.Tiger.UpdateTool.Tools;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
+using DRAVEVIO.FI.Tiger.UpdateTool.Tools.Recreate;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.MenuOffline;
+
+using DRAVEVIO.PCM.ObjectTypes.Tools.CommunicationDataManager;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDE;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMT;
+using DRAVEVIO.FI.Tiger.UpdateTool;
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI
+{
+    public partial class TigerObject : GlobalizedObject, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.IPropertyDescriptorBroker,
+        IPCMObjectType_v3, 
+        IPCMCDSDispatcherBroker,
+        IPCMCDSTypeDataBroker, ICMBroker,
+        IPCMSignalMonitoringDispatcherBroker, IPCMDRDispatcherBroker,
+        IPCMConfigurationWizardBroker,
+        IPCMParameterForCommunicationBroker,
+        IPCMParameterTypeDataBroker,
+        IPCMTransactionDispatcherBroker,
+        IPCMCommunicationMode_v2,
+        ICMTBrokers,
+        IPCMParameterDispatcherBrokerWithIedNso,
+        IPCMParameterDispatcherInterfaceVersionBroker,
+        ISCLDispatcherBroker,
+        ISCLTypeDataBroker,
+        IPCMParameterTypeDataInterfaceVersionBroker,
+        IPCMLanguageMappingBroker,
+        ILCTDispatcherBroker,
+        IPCMGetLanguageMappedParameterDataBroker,
+        IPCMMenuForCommunicationBroker,
+        IIEDUMDispatcherBroker,
+        IPCMProjectHooks,
+        DRAVEVIO.PCM.PCMInterfaces.Tools.IPCMDocumentViewer,
+        IPCMACTDispatcherBroker,
+        IPCMSMTCapabilityBroker,
+        IPCMPaDSMemoryHandling,
+        IPCMEventListDispatcherBroker,
+        IPCMGDECapabilityBroker,
+        IPCMCDSMemoryHandling 
+    {
+        /// <remarks>
+        /// This verb shows not localized information. It is enumerated, for testing and debugging purposes.
+        /// </remarks>
+        private void getProps_Click(object sender, PCMVerbEventArgs e)
+        {
+            // Dividing by 10000 turns a 100-nanosecond tick count into whole milliseconds,
+            // truncating the remainder; for example, 123456789 ticks becomes 12345 ms. The fields
+            // are overwritten in place, so each run divides the stored totals again and later runs
+            // report smaller figures.
+            extraMenuBuilding = extraMenuBuilding / 10000;
+            fileReadTime = fileReadTime / 10000;
+            parameterTypeDataReading = parameterTypeDataReading / 10000;
+            menuTypeDataReading = menuTypeDataReading / 10000;
+            parameterReaderReading = parameterReaderReading / 10000;
+            menubuilder = menubuilder / 10000;
+
+            IPCMConfigurationDataServer cds = (IPCMConfigurationDataServer)e.Nso.Kernel.GetServiceTool("ConfigurationDataServer");
+            // A handler is attached on every invocation and never detached in this method, so
+            // repeated runs add further subscriptions to the same event.
+            cds.CDSResyncControlsEvent += new CDSResyncControlsEventHandler(cds_CDSResyncControlsEvent);
+
+            // The first message carries the object name and caption as context. The lines that
+            // follow carry only the category.
+            new PCMToolMessage("Times used on this PCM session for this object for collecting parameter typedata:", Category.Info, Name, e.Nso.Caption);
+            new PCMToolMessage("File access took: " + fileReadTime + "ms.", Category.Info);
+            new PCMToolMessage("Extra menu bulding took: " + extraMenuBuilding + "ms.", Category.Info);
+            new PCMToolMessage("Parameter type data reading took: " + parameterTypeDataReading + "ms.", Category.Info);
+            new PCMToolMessage("Menu type data reading took: " + menuTypeDataReading + "ms.", Category.Info);
+            new PCMToolMessage("Parameter reader reading took: " + parameterReaderReading + "ms.", Category.Info);
+            new PCMToolMessage("Menu builder took: " + menubuilder + "ms.", Category.Info);
+
+
+            new PCMToolMessage("Parameter outer loop: " + parameterLooperCount + " Parameter inner loop: " + parameterInnerLooperCount, Category.Info);
+            new PCMToolMessage("Menu outer loop: " + menuLooperCount + " Menu inner loop: " + menuInnerLooperCount, Category.Info);            
+
+            DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData typeData = GetCDSTypeData(e.Nso);
+            try
+            {
+                // InitializeTypeData runs on every invocation, even if the user declines to view
+                // the results. Any exception from it or from building the report is caught below
+                // and shown as a single message box.
+                typeData.InitializeTypeData(e.Nso);
+                // Only a Yes answer builds the report; any other result skips straight to the end
+                // without showing anything.
+                DialogResult res = System.Windows.Forms.MessageBox.Show("Want to see the results?", "Got data!", MessageBoxButtons.YesNo);
+
+                //Checking typeguid collisions.
+                Dictionary<string, string> guids = new Dictionary<string, string>();
+
+                //Just for testing
+                Bitmap bi = null;
+                Bitmap bo = null;
+
+                if (DialogResult.Yes == res)
+                {
+                    string housingsString = "TypeData incluided following housings:\n";
+                    string hwModulesString = "Typedata included following HW modules:\n";
+                    string faString = "Typedata included following Application functions:\n";
+                    string sfString = "Typedata included following System functions:\n";
+                    string collisionString = "Following guids collided:";
+
+                    foreach (IHousingType ht in typeData.HousingTypes.Values)
+                    {
+                        housingsString += "Name: " + ht.Name + ", Desc: " + ht.Description + ", NumberOfSLots: " + ht.NumberOfSlots + "\n";
+                        housingsString += "\tModuleTypes:\n";
+                        foreach(IHardwareModuleType hwt in ht.ModuleTypes)
+                        {
+                            IHardwareModuleType zhwt = hwt;
+                            // Any exception while describing a single module is swallowed, so one
+                            // bad module, such as one with a null FunctionType, leaves its line
+                            // out instead of aborting the whole report.
+                            try
+                            {
+                                // Both input and output bitmaps must be present before either is
+                                // kept. If several modules have both, the last one wins, and these
+                                // are the pictures shown below.
+                                if (zhwt.HwModuleBitmapBinaryInputs != null && zhwt.HwModuleBitmapBinaryOutputs != null)
+                                {
+                                    housingsString += "\tName: " + zhwt.Name + ", Desc: " + zhwt.Description + ", FunctionType: " + zhwt.FunctionType.Name + ", VariantName: " + zhwt.VariantName + ", Type: " + zhwt.Type + ", BIPath: found something\n";
+
+
+                                    // These bitmaps are referenced by the module type, not copied,
+                                    // and are later placed in the picture boxes.
+                                    bi = zhwt.HwModuleBitmapBinaryInputs;
+                                    bo = zhwt.HwModuleBitmapBinaryOutputs;
+                                }
+                                else
+                                {
+                                    housingsString += "\tName: " + zhwt.Name + ", Desc: " + zhwt.Description + ", FunctionType: " + zhwt.FunctionType.Name + ", VariantName: " + zhwt.VariantName + ", Type: " + zhwt.Type + ", BIPath: null\n";
+                                }
+                            }
+                            catch
+                            {
+                            }                                           
+                        }
+                        
+                        housingsString += "\tValidHousingConfigurations:\n";
+                        foreach (ISlotConfigurationDescriptor hwsc in ht.ValidHousingConfigurations)
+                        {
+                            housingsString += "\tHWModuleType: " + hwsc.HwModuleType + ", Position: " + hwsc.Position + "\n";
+                        }
+                    }
+
+                    // Items are cast one at a time to IHardwareModuleType. A value of any other
+                    // type throws an InvalidCastException, which ends the report through the outer
+                    // catch.
+                    foreach (object ihwt in typeData.HardwareModuleTypes.Values)
+                    {
+
+                        IHardwareModuleType hwt = (IHardwareModuleType)ihwt;
+
+                        string ftname = "null";
+                        // A module without a function type is listed as "null" here. The housing
+                        // loop above has no such guard and relies on its catch instead.
+                        if (hwt.FunctionType != null) ftname = hwt.FunctionType.Name;
+
+                        hwModulesString += "Name: " + hwt.Name + ", Desc: " + hwt.Description + ", InternalTypeName: " + hwt.InternalTypeName + ", FunctionType: " + ftname + ", VariantName: " + hwt.VariantName + ", Type: " + hwt.Type + "\n";
+                        hwModulesString += "\tBinaryInput Channels:\n";
+
+                        //Collision check
+                        if (guids.ContainsKey(hwt.TypeObjectId.ToString()))
+                        {
+                            collisionString += "\nSame guids in HWModule " + hwt.InternalTypeName + " and " + guids[hwt.TypeObjectId.ToString()];
+                        }
+                        else
+                        {
+                            guids.Add(hwt.TypeObjectId.ToString(), "HWModule " + hwt.InternalTypeName);
+                        }
+
+                        foreach (IChannelType ct in hwt.BinaryInputChannelTypeDescriptors)
+                        {
+                            IChannelType zct = ct;
+                            hwModulesString += "\tChannel name: " + zct.Name + ", Desc: " + zct.Description + ", InternalTypeName: " + zct.InternalTypeName +
+                                ", Direction: " + zct.Direction.ToString() + "\n";
+
+                            //Collision check
+                            if (guids.ContainsKey(zct.TypeObjectId.ToString()))
+                            {
+                                collisionString += "\nSame guids in HWChannel " + zct.InternalTypeName + " and " + guids[zct.TypeObjectId.ToString()];
+                            }
+                            else
+                            {
+                                guids.Add(zct.TypeObjectId.ToString(), "HWChannel " + zct.InternalTypeName);
+                            }
+                        }
+
+                        hwModulesString += "\tBinaryOutput Channels:\n";
+                        foreach (IChannelType ct in hwt.BinaryOutputChannelTypeDescriptors)
+                        {
+                            IChannelType zct = ct;
+                            hwModulesString += "\tChannel name: " + zct.Name + ", Desc: " + zct.Description + ", InternalTypeName: " + zct.InternalTypeName +
+                                ", Direction: " + zct.Direction.ToString() + "\n";
+
+                            //Collision check
+                            if (guids.ContainsKey(zct.TypeObjectId.ToString()))
+                            {
+                                collisionString += "\nSame guids in HWChannel " + zct.InternalTypeName + " and " + guids[zct.TypeObjectId.ToString()];
+                            }
+                            else
+                            {
+                                guids.Add(zct.TypeObjectId.ToString(), "HWChannel " + zct.InternalTypeName);
+                            }
+                        }
+                    }                    
+
+                    foreach (IFunctionBlockType ft in typeData.FunctionBlockTypes.Values)
+                    {
+                        //Collision Check
+                        if (guids.ContainsKey(ft.TypeObjectId.ToString()))
+                        {
+                            collisionString += "\nSame guids in FunctionType " + ft.InternalTypeName + " and " + guids[ft.TypeObjectId.ToString()];
+                        }
+                        else
+                        {
+                            guids.Add(ft.TypeObjectId.ToString(), "FunctionType " + ft.InternalTypeName);
+                        }
+
+                        // System functions and application functions are collected into separate
+                        // sections. Their signals are checked for GUID collisions the same way in
+                        // both branches.
+                        if (ft.IsSystemFunction)
+                        {
+                            sfString += "Name: " + ft.Name + ", Desc: " + ft.Description + ", InternalTypeName: " + ft.InternalTypeName + ", Visibility: " + ft.Visibility +
+                                ", StructurePath: " + ft.StructurePath + ", Category: " + ft.CategoryName + ", Rev: " + ft.Version + ", Id: " + ft.TypeObjectId + "\n";
+                            foreach (ISignalType st in ft.SignalTypeDescriptors)
+                            {
+                                ISignalType zst = st;
+                                sfString += "\tSignal name: " + zst.Name + ", Desc: " + zst.Description + ", InternalTypeName: " + zst.InternalTypeName + ", Direction: " + zst.Direction.ToString() +
+                                    ", Visibility: " + zst.Visibility + ", Quantity: " + zst.Quantity + ", Id: " + zst.TypeObjectId + "\n";
+
+                                //Collision check
+                                if (guids.ContainsKey(zst.TypeObjectId.ToString()))
+                                {
+                                    collisionString += "\nSame guids in Signal " + zst.InternalTypeName + " and " + guids[zst.TypeObjectId.ToString()];
+                                }
+                                else
+                                {
+                                    guids.Add(zst.TypeObjectId.ToString(), "Signal " + zst.InternalTypeName);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            faString += "Name: " + ft.Name + ", Desc: " + ft.Description + ", InternalTypeName: " + ft.InternalTypeName + ", Visibility: " + ft.Visibility +
+                                ", StructurePath: " + ft.StructurePath + ", Category: " + ft.CategoryName + ", Rev: " + ft.Version + ", Id: " + ft.TypeObjectId + "\n";
+                            foreach (ISignalType st in ft.SignalTypeDescriptors)
+                            {
+                                ISignalType zst = st;
+                                faString += "\tSignal name: " + zst.Name + ", Desc: " + zst.Description + ", InternalTypeName: " + zst.InternalTypeName + ", Direction: " + zst.Direction.ToString() +
+                                    ", Visibility: " + zst.Visibility + ", Quantity: " + zst.Quantity + ", Id: " + zst.TypeObjectId + "\n";
+
+                                //Collision check
+                                if (guids.ContainsKey(zst.TypeObjectId.ToString()))
+                                {
+                                    collisionString += "\nSame guids in Signal " + zst.InternalTypeName + " and " + guids[zst.TypeObjectId.ToString()];
+                                }
+                                else
+                                {
+                                    guids.Add(zst.TypeObjectId.ToString(), "Signal " + zst.InternalTypeName);
+                                }
+                            }
+                        }
+                    }
+                    // missingLocalizations is a field that is appended to and never reset here, so
+                    // repeated runs show the header and entries again, accumulated.
+                    missingLocalizations += "\n\nMissing FB descs:\n";
+
+                    // Version gate: a frame of major 3 or higher, or exactly 2.4 and above, uses
+                    // CDSTypeDataDispatcher_v3, and anything older uses CDSTypeDataDispatcher. For
+                    // example, 2.4 and 3.0 take the first branch, while 2.3 and 1.9 take the
+                    // second. The cast must match the object GetCDSTypeData returned for this
+                    // frame, or it throws an InvalidCastException, which the outer catch turns
+                    // into the failure message.
+                    if (e.Nso.Kernel.PCMFrameVersion.Major > 2 || (e.Nso.Kernel.PCMFrameVersion.Major >= 2 && e.Nso.Kernel.PCMFrameVersion.Minor >= 4))
+                    {
+                        foreach (string missing in ((DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.CDSTypeDataDispatcher_v3)typeData).missingFBDescs)
+                        {
+                            string descExtra = missing;
+                            missingLocalizations += descExtra + "\n";
+                        }
+                    }
+                    else
+                    {
+                        foreach (string missing in ((DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.CDSTypeDataDispatcher)typeData).missingFBDescs)
+                        {
+                            string descExtra = missing;
+                            missingLocalizations += descExtra + "\n";
+                        }
+                    }
+
+                    // Controls docked Top are laid out in reverse of the order they are added, so
+                    // pb3 ends up topmost, then pb2, then pb1. The RichTextBox is added first with
+                    // Fill and takes the remaining space. A null Image leaves a picture box empty.
+                    Form f = new Form();
+                    RichTextBox t = new RichTextBox();
+                    PictureBox pb1 = new PictureBox();
+                    PictureBox pb2 = new PictureBox();
+                    PictureBox pb3 = new PictureBox();
+                    pb1.Image = typeData.IEDTypeDescriptor.IedBitmap;
+                    pb2.Image = bi;
+                    pb3.Image = bo;
+                    t.ScrollBars = RichTextBoxScrollBars.Both;
+                    // The text is assembled in one pass. collisionString has no trailing newline
+                    // before missingLocalizations, which starts with its own blank lines.
+                    t.AppendText("Type data getting results: \n" + housingsString + "\n" + hwModulesString + "\n" + faString + "\n" + sfString + "\n" + collisionString + missingLocalizations);
+                    t.Dock = DockStyle.Fill;
+                    pb1.Dock = DockStyle.Top;
+                    pb2.Dock = DockStyle.Top;
+                    pb3.Dock = DockStyle.Top;
+                    f.Controls.Add(t);
+                    f.Controls.Add(pb1);
+                    f.Controls.Add(pb2);
+                    f.Controls.Add(pb3);
+                    // ShowDialog blocks until the window is closed. The form is not disposed here.
+                    f.ShowDialog();
+                }
+                
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("Getting CDS typedata failed.\n" + ex.Message);
+            }
+        }
+    }
+}
