@@ -66,12 +66,12 @@ namespace AutoReclosingHelp
             AllowUserToResizeRows = false;
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
             ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
-            EditMode = DataGridViewEditMode.EditOnEnter;
             // Double click is routed to the same handler as single click, so each click of a
             // double click toggles the checkbox once more.
             CellDoubleClick += new DataGridViewCellEventHandler(SVInitBlockSettingsChart_CellClick);
             CellClick += new DataGridViewCellEventHandler(SVInitBlockSettingsChart_CellClick);
             CurrentCellDirtyStateChanged += new EventHandler(SVInitBlockInputChart_CurrentCellDirtyStateChanged);
+            EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(SVInitBlockInputChart_EditingControlShowing);
             RowPostPaint += new DataGridViewRowPostPaintEventHandler(SVInitBlockInputChart_RowPostPaint);
             this.LostFocus += new EventHandler(SVInitBlockSettingsChart_LostFocus);
 
@@ -102,6 +102,9 @@ namespace AutoReclosingHelp
                 // A null value shows unchecked, though the bool casts elsewhere expect the row
                 // values set below to be present.
                 checkBoxColumn.DefaultCellStyle.NullValue = false;
+                // The click handler toggles the value itself; read-only keeps Mono's own toggle and
+                // its later commit from undoing it.
+                checkBoxColumn.ReadOnly = true;
                 Columns.Add(checkBoxColumn);
                 // Text wider than the column is left aligned so that its start stays visible.
                 if (graphics.MeasureString(Columns[i].HeaderText, this.Font).Width > Columns[i].Width)
@@ -121,6 +124,9 @@ namespace AutoReclosingHelp
                     Rows[i].HeaderCell.Style.ForeColor = Red;
             }
 
+            // Set after the rows: under Mono a grid whose handle exists (CreateGraphics above) would
+            // start editing the first cell as each row is added and lose its value.
+            EditMode = DataGridViewEditMode.EditOnEnter;
             initCheckBoxValues();
             setHeaderToolTips();
         }
@@ -193,6 +199,26 @@ namespace AutoReclosingHelp
                     Rows[row].Cells[col].Value = false;
                 setComboBoxValuesBasedOnCheckBoxes(row);
             }
+        }
+
+        /// <summary>
+        /// The size AutoSize gives a grid on .NET: row header and columns wide, column header and
+        /// rows high, with the border. Mono ignores AutoSize, so each chart sets this size itself.
+        /// </summary>
+        internal static Size GetAutoSize(DataGridView grid)
+        {
+            Size size = new Size(grid.RowHeadersWidth + 2, grid.ColumnHeadersHeight + 2);
+            foreach (DataGridViewColumn column in grid.Columns)
+                size.Width += column.Width;
+            foreach (DataGridViewRow row in grid.Rows)
+                size.Height += row.Height;
+            return size;
+        }
+
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            Size size = GetAutoSize(this);
+            base.SetBoundsCore(x, y, size.Width, size.Height, specified);
         }
 
         private void setHeaderToolTips()
@@ -359,6 +385,29 @@ namespace AutoReclosingHelp
                 CommitEdit(DataGridViewDataErrorContexts.Commit);
                 if (CurrentCell.ColumnIndex == 0)
                     setCheckBoxValuesBasedOnComboBox(CurrentCell.RowIndex, int.Parse(CurrentCell.Value.ToString()));
+                settingsValueChanged(this);
+                CurrentCell = null;
+            }
+        }
+
+        private void SVInitBlockInputChart_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            // Mono raises no CurrentCellDirtyStateChanged for a combo box choice, so the choice is
+            // taken when the user commits it in the combo box.
+            ComboBox comboBox = e.Control as ComboBox;
+            if (comboBox != null)
+            {
+                comboBox.SelectionChangeCommitted -= new EventHandler(comboBox_SelectionChangeCommitted);
+                comboBox.SelectionChangeCommitted += new EventHandler(comboBox_SelectionChangeCommitted);
+            }
+        }
+
+        private void comboBox_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            if (CurrentCell != null && CurrentCell.ColumnIndex == 0)
+            {
+                CurrentCell.Value = ((ComboBox)sender).SelectedItem;
+                setCheckBoxValuesBasedOnComboBox(CurrentCell.RowIndex, int.Parse(CurrentCell.Value.ToString()));
                 settingsValueChanged(this);
                 CurrentCell = null;
             }

@@ -142,6 +142,12 @@ namespace AutoReclosingHelp
             this.Invalidate();
         }
 
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            Size size = InitBlockSettingsChart.GetAutoSize(this);
+            base.SetBoundsCore(x, y, size.Width, size.Height, specified);
+        }
+
         private void setRowHeaderTooltips()
         {
             for (int i = 0; i < rowHeaderTooltips.Length; i++)

@@ -301,7 +301,7 @@ namespace AutoReclosingHelp
             allowShotJumpCheckBox = new CheckBox();
             allowShotJumpCheckBox.Text = resourceManager.GetString("allowShotJump");
             allowShotJumpCheckBox.Width = buildingBlocksSettingsChart.ColumnWidthSum;
-            allowShotJumpCheckBox.Location = new Point(MARGIN_WIDTH, buildingBlocksSettingsLabel.Height + buildingBlocksSettingsChart.Height + MARGIN_HEIGHT);
+            allowShotJumpCheckBox.Location = new Point(MARGIN_WIDTH, toolBar.Height + buildingBlocksSettingsLabel.Height + buildingBlocksSettingsChart.Height + MARGIN_HEIGHT);
             // Doubled height gives room for the checkbox text to wrap across two lines at the
             // narrow chart width.
             allowShotJumpCheckBox.Height = 2 * allowShotJumpCheckBox.Height;
@@ -485,7 +485,7 @@ namespace AutoReclosingHelp
 
             blockingChart.BringToFront();
 
-            simulationTab.Location = new Point(MARGIN_WIDTH, initSettingsLabel.Height + initSettingsChart.Height + 2);
+            simulationTab.Location = new Point(MARGIN_WIDTH, toolBar.Height + MARGIN_HEIGHT + initSettingsLabel.Height + initSettingsChart.Height + 2);
 
             // The tab control takes the height of whichever page content is taller, the graph
             // panel or the initiation chart with its label, so neither page gets clipped.
@@ -493,6 +493,8 @@ namespace AutoReclosingHelp
                 simulationTab.Height = MARGIN_HEIGHT + initiationChartLabel.Height + initiationChart.Height;
             else
                 simulationTab.Height = MARGIN_HEIGHT + simulationGraphPanel.Height;
+            // The tab strip above the pages takes its own share of the height.
+            simulationTab.Height += simulationTab.Font.Height + 2 * MARGIN_HEIGHT;
 
             this.Controls.Add(simulationTab);
             simulationTab.BringToFront();
@@ -1108,6 +1110,9 @@ namespace AutoReclosingHelp
 
                 this.printDocument.DocumentName = resourceManager.GetString("title");
                 this.printDocument.PrinterSettings = printDialog.PrinterSettings;
+                // Mono's print preview leaves its preview controller on the document, which would
+                // keep a later print from reaching the printer.
+                this.printDocument.PrintController = new StandardPrintController();
                 this.printDocument.Print();
             }
             catch

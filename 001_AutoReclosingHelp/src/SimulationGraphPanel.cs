@@ -296,9 +296,12 @@ namespace AutoReclosingHelp
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			//переопределяем, что рисовать при перерисовке
-			this.graphics = e.Graphics;
+			// The paint surface is not kept in the graphics field that simulate() measures with,
+			// and nothing is drawn before the first simulate() has set the font.
+			Graphics graphics = e.Graphics;
 			graphics.FillRectangle(Brushes.White, ClientRectangle);
-			createGraph(graphics);
+			if (inited)
+				createGraph(graphics);
 		}
 	}
     
