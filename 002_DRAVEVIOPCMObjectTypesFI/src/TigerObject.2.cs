@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using System.Xml;
-using DRAVEVIO.PCM.Licensemanagement;
-using DRAVEVIO.PCM.Kernel.CMT.IED;
-using DRAVEVIO.PCM.Kernel.XML;
 using System.IO;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
@@ -14,21 +11,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using System.Globalization;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Tools.LCT;
-using DRAVEVIO.PCM.Kernel.CMT;
-using DRAVEVIO.PCM.Kernel.XML.IED;
-using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Kernel.ERS.IED;
-using DRAVEVIO.PCM.Kernel.ERS.IED.Repository;
-using DRAVEVIO.PCM.Kernel.ERS;
-using DRAVEVIO.PCM.Kernel.ICM.IED;
-using DRAVEVIO.PCM.Networking_TiC_Wrapper;
-using DRAVEVIO.PCM.Kernel.SMT.IED;
-using DRAVEVIO.PCM.Kernel.GDE.IED;
-using DRAVEVIO.PCM.Kernel.CDS;
-using DRAVEVIO.PCM.Kernel.CDS.IED.Repository;
-using DRAVEVIO.PCM.Kernel.CDS.IED;
-using DRAVEVIO.PCM.Kernel.MAPPING.Generation.MemoryGenerator_TiC_Wrapper;
-using DRAVEVIO.PCM.Kernel.MAPPING.Generation;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI
 {

@@ -8,41 +8,31 @@ using System.Resources;
 
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Nso;
-using DRAVEVIO.PCM.PCMInterfaces.Science;
-using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Data.ConnectionDescriptor;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Kernel;
 using DictionaryGUIDVerb = System.Collections.Generic.Dictionary<System.Guid, DRAVEVIO.PCM.PCMInterfaces.PCMVerb>;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.FI.ObjectTypeCommon_2_0;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 
-using DRAVEVIO.PCM.PCMInterfaces.IOP;
 using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Iop;
-using DRAVEVIO.PCM.Kernel.Framework.IED.Comm.Interpretation;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.FI.ObjectTypeCommon;
-using DRAVEVIO.FI.NSORelations;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.Kernel.Data.Connectivity.Db4o.DataPort;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.GDEInterfaces.GDECapability;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.BinaryExchange.Generic;
-using DRAVEVIO.PCM.PCMInterfaces.Connectivity.InformationServiceDataManager.Data;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
+using DRAVEVIO.PCM.Tools.ICMInterfaces;
+using DRAVEVIO.PCM.Tools.ACTInterfaces;
+using DRAVEVIO.PCM.Tools.LCT;
 
-using DRAVEVIO.FI.Tiger.UpdateTool.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
-using DRAVEVIO.FI.Tiger.UpdateTool.Tools.Recreate;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.MenuOffline;
 
-using DRAVEVIO.PCM.ObjectTypes.Tools.CommunicationDataManager;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDE;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMT;
-using DRAVEVIO.FI.Tiger.UpdateTool;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI
 {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Win32;
-using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 
 
