@@ -126,12 +126,12 @@ namespace AutoReclosingHelp
 		private void okButton_Click(object sender, System.EventArgs e)
 		{
 			this.comment = this.commentTextBox.Text;
-			this.Visible = false;
+			this.Close();
 		}
 
 		private void cancelButton_Click(object sender, System.EventArgs e)
 		{
-			this.Visible = false;
+			this.Close();
 		}
 	}
 }

@@ -196,13 +196,15 @@ namespace AutoReclosingHelp
             // dialog open and Canceled unchanged.
             this.canceled = false;
 			
-			this.Visible = false;
+			// Closing, not hiding, ends the modal dialog: under Mono a hidden one left the main
+			// window disabled.
+			this.Close();
 		}
 
 		private void cancelButton_Click(object sender, System.EventArgs e)
 		{
 			this.canceled = true;
-			this.Visible = false;
+			this.Close();
 		}
 	}
 }

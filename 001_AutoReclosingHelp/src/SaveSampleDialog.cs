@@ -131,13 +131,13 @@ namespace AutoReclosingHelp
 		private void saveButton_Click(object sender, System.EventArgs e)
 		{
 			this.canceled = false;
-			this.Visible = false;
+			this.Close();
 		}
 
 		private void cancelButton_Click(object sender, System.EventArgs e)
 		{
 			this.canceled = true;
-			this.Visible = false;
+			this.Close();
 		}
 	}
 }
