@@ -39,9 +39,17 @@ namespace Tests
 
         private static void ClickCell(InitBlockSettingsChart chart, int column, int row)
         {
-            if (row >= 0)
-                chart.CurrentCell = chart.Rows[row].Cells[column];
+            chart.CurrentCell = chart.Rows[row].Cells[column];
             Call(chart, "SVInitBlockSettingsChart_CellClick", chart, new DataGridViewCellEventArgs(column, row));
+        }
+
+        /// <summary>Clicks a column header of the shown grid with the real mouse.</summary>
+        private static void ClickHeader(DataGridView grid, int column)
+        {
+            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, -1, false);
+            System.Drawing.Point point = grid.PointToScreen(new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
+            System.Diagnostics.Process.Start("xdotool", "mousemove " + point.X + " " + point.Y + " click 1").WaitForExit();
+            Pump(1500);
         }
 
         private static void ClickSimulationButton(MainForm form, int index)
@@ -101,16 +109,19 @@ namespace Tests
             NewDataFolder();
             MainForm form = new MainForm(new string[0]);
             InitBlockSettingsChart settings = Get<InitBlockSettingsChart>(form, "initSettingsChart");
+            AnswerMessageBox("OK");
+            form.Show();
+            Pump(1000);
 
             Answer(f => f is ColumnHeaderCommentDialog, f => { TextBox(f).Text = "feeder A"; Click(f, "OK"); });
-            ClickCell(settings, 2, -1);
+            ClickHeader(settings, 2);
             Assert.Equal("INIT_2,feeder A", settings.Columns[2].HeaderText);
             Assert.Equal("INIT_2,feeder A", Get<CheckBox[]>(form, "simulationInitButtons")[1].Text);
             Assert.Equal("INIT_2,feeder A", Get<InitiationBlockingChart>(form, "blockingChart").RowCaptions[1]);
 
             // Cancel keeps the comment the header had.
             Answer(f => f is ColumnHeaderCommentDialog, f => { TextBox(f).Text = "other"; Click(f, "Cancel"); });
-            ClickCell(settings, 2, -1);
+            ClickHeader(settings, 2);
             Assert.Equal("INIT_2,feeder A", settings.Columns[2].HeaderText);
 
             Call(form, "exit_Click", null, EventArgs.Empty);

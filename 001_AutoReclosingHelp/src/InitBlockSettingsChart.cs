@@ -70,6 +70,15 @@ namespace AutoReclosingHelp
             // double click toggles the checkbox once more.
             CellDoubleClick += new DataGridViewCellEventHandler(SVInitBlockSettingsChart_CellClick);
             CellClick += new DataGridViewCellEventHandler(SVInitBlockSettingsChart_CellClick);
+            // Mono raises no CellClick for a header cell, only ColumnHeaderMouseClick: on Mono that
+            // is handed on to the same handler as a header click (row -1), and the header is then
+            // repainted, which Mono leaves undone after the modal comment dialog.
+            if (Type.GetType("Mono.Runtime") != null)
+                ColumnHeaderMouseClick += delegate(object sender, DataGridViewCellMouseEventArgs e)
+                {
+                    SVInitBlockSettingsChart_CellClick(sender, new DataGridViewCellEventArgs(e.ColumnIndex, -1));
+                    InvalidateColumn(e.ColumnIndex);
+                };
             CurrentCellDirtyStateChanged += new EventHandler(SVInitBlockInputChart_CurrentCellDirtyStateChanged);
             EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(SVInitBlockInputChart_EditingControlShowing);
             RowPostPaint += new DataGridViewRowPostPaintEventHandler(SVInitBlockInputChart_RowPostPaint);

@@ -309,7 +309,6 @@ namespace AutoReclosingHelp
             allowShotJumpCheckBox.Checked = true;
             allowShotJumpCheckBox.Click += new EventHandler(this.allowShotJump_Click);
             this.Controls.Add(allowShotJumpCheckBox);
-            // Brought to front because its area can overlap the building block chart.
             allowShotJumpCheckBox.BringToFront();
         }
 
