@@ -223,6 +223,8 @@ namespace Tests
         {
             NewDataFolder();
             MainForm form = new MainForm(new string[0]);
+            PickShot(form, 0, "1");
+            ClickCell(Get<InitBlockSettingsChart>(form, "initSettingsChart"), 1, 0);
             Get<TextBox>(form, "commentTextBox").Text = string.Join(" ", Enumerable.Repeat("A long comment that wraps over lines.", 300));
             PrintDocument document = Get<PrintDocument>(form, "printDocument");
             int pages = 0;
@@ -235,17 +237,38 @@ namespace Tests
 
             string pdfFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
             Directory.CreateDirectory(pdfFolder);
-            int before = Directory.GetFiles(pdfFolder).Length;
+            string[] before = Directory.GetFiles(pdfFolder);
             pages = 0;
             Answer(f => !(f is MainForm), f => Click(f, "OK"));
             Call(form, "print_Click", null, EventArgs.Empty);
             Assert.Equal(7, Get<int>(form, "printCounter"));
             Assert.True(pages > 1);
+
+            // The printed PDF holds the texts of every block, each title above its block.
+            string text = "";
             DateTime end = DateTime.Now.AddSeconds(30);
-            while (Directory.GetFiles(pdfFolder).Length == before && DateTime.Now < end)
-                Thread.Sleep(200);
-            Assert.True(Directory.GetFiles(pdfFolder).Length > before);
+            while (!text.Contains("wraps over lines") && DateTime.Now < end)
+            {
+                Thread.Sleep(500);
+                string pdf = Directory.GetFiles(pdfFolder).Except(before).FirstOrDefault();
+                if (pdf != null)
+                    text = PdfText(pdf);
+            }
+            Assert.Contains("A long comment that wraps over lines.", text);
+            Assert.Contains("INIT_1", text);
+            Assert.True(text.IndexOf("AR sequence") < text.IndexOf("CBB1 ") && text.IndexOf("CBB1 ") < text.IndexOf("CBB1 init"));
+            Assert.True(text.IndexOf("Initiation chart") < text.IndexOf("CBB 1") && text.IndexOf("CBB 1") < text.IndexOf("Blocking chart"));
+            Assert.True(text.IndexOf("Allow shot jump") < text.IndexOf("Simulation") && text.IndexOf("Comment") < text.IndexOf("A long comment"));
             form.Dispose();
+        }
+
+        private static string PdfText(string pdf)
+        {
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -");
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+                return process.StandardOutput.ReadToEnd();
         }
 
         [Fact]

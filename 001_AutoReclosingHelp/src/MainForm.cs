@@ -1254,6 +1254,15 @@ namespace AutoReclosingHelp
         private void printDocument_PrintPage(object sender, PrintPageEventArgs e)
         {
             float y = e.MarginBounds.Top;
+            // For Mono's printer, not its preview: its DrawString takes points whatever the
+            // PageUnit and drops a text drawn into a rectangle, while lines follow the PageUnit.
+            // Points scaled to 1/100 inch make texts and lines meet, with fonts at 72%. The
+            // printer keeps one Graphics for all pages, so the scale is set, not multiplied.
+            if (Type.GetType("Mono.Runtime") != null && !printDocument.PrintController.IsPreview)
+            {
+                e.Graphics.PageUnit = GraphicsUnit.Point;
+                e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
+            }
 
             // printerInited keeps the DataGridViewPrinter built for the current block alive across
             // page breaks, so a grid split over pages continues where it stopped instead of
