@@ -34,7 +34,8 @@ namespace AutoReclosingHelp
             float left = pageSettings.Margins.Left;
             float bottom = pageSettings.Bounds.Height - pageSettings.Margins.Bottom;
             float width = pageSettings.Bounds.Width - pageSettings.Margins.Left - pageSettings.Margins.Right;
-            float lineHeight = textBox.Font.GetHeight(g);
+            // GetHeight follows the PageUnit but not the world scale that Mono's print path sets.
+            float lineHeight = textBox.Font.GetHeight(g) / g.Transform.Elements[0];
 
             if (lines == null)
                 lines = wrap(g, width);
