@@ -100,6 +100,13 @@ namespace Tests
             shotJump.Checked = false;
             Call(form, "allowShotJump_Click", shotJump, EventArgs.Empty);
             Assert.False(Get<bool>(graph, "shotJump"));
+
+            // A panel too narrow for its labels still simulates, with the smallest font.
+            SimulationGraphPanel narrow = new SimulationGraphPanel(Get<System.Resources.ResourceManager>(form, "resourceManager"), new int[7],
+                settings.getInitSignalCheckBoxValues(), settings.getBlockSignalCheckBoxValues(), true, new bool[6]);
+            narrow.Width = 40;
+            narrow.simulate(new int[7], settings.getInitSignalCheckBoxValues(), settings.getBlockSignalCheckBoxValues(), true, new bool[6]);
+            Assert.Equal(1f, Get<System.Drawing.Font>(narrow, "drawFont").Size);
             form.Dispose();
         }
 
@@ -233,6 +240,12 @@ namespace Tests
             Answer(f => f.GetType().Name == "PrintPreviewDialog", f => { Pump(2000); f.Close(); });
             Call(form, "printPreview_Click", null, EventArgs.Empty);
             Assert.Equal(7, Get<int>(form, "printCounter"));
+            Assert.True(pages > 1);
+
+            // The preview's own print button prints the document again, from the first block.
+            pages = 0;
+            document.PrintController = new PreviewPrintController();
+            document.Print();
             Assert.True(pages > 1);
 
             string pdfFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");

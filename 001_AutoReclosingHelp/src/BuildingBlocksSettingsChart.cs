@@ -62,6 +62,7 @@ namespace AutoReclosingHelp
 
             DataGridViewComboBoxColumn comboBoxColumn = new DataGridViewComboBoxColumn();
             comboBoxColumn.Width = Math.Max((int)(graphics.MeasureString(columnCaptions[0], this.Font).Width + 20f), 50);
+            graphics.Dispose();
             comboBoxColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             comboBoxColumn.Name = columnCaptions[0];
             comboBoxColumn.Items.AddRange(new string[] { "0", "1", "2", "3", "4", "5" });
@@ -146,7 +147,8 @@ namespace AutoReclosingHelp
             e.PaintCells(e.ClipBounds, DataGridViewPaintParts.All);
             e.PaintHeader(DataGridViewPaintParts.Background | DataGridViewPaintParts.Border | DataGridViewPaintParts.ContentForeground | DataGridViewPaintParts.Focus | DataGridViewPaintParts.SelectionBackground);
             SizeF size = e.Graphics.MeasureString(rowCaptions[e.RowIndex], this.Font);
-            e.Graphics.DrawString(rowCaptions[e.RowIndex], this.Font, new SolidBrush(RowHeadersDefaultCellStyle.ForeColor), (float)(e.RowBounds.Location.X + 10), e.RowBounds.Location.Y + (e.RowBounds.Height - size.Height) / 2f);
+            using (Brush brush = new SolidBrush(RowHeadersDefaultCellStyle.ForeColor))
+                e.Graphics.DrawString(rowCaptions[e.RowIndex], this.Font, brush, (float)(e.RowBounds.Location.X + 10), e.RowBounds.Location.Y + (e.RowBounds.Height - size.Height) / 2f);
         }
 
         public delegate void ShotNumberValueChanged(object source);

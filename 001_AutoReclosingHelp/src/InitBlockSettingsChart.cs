@@ -121,6 +121,7 @@ namespace AutoReclosingHelp
                 else
                     Columns[i].HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             }
+            graphics.Dispose();
 
             for (int i = 0; i < rowCaptions.Length; i++)
             {
@@ -309,6 +310,7 @@ namespace AutoReclosingHelp
                 if (rowHeaderWidth < (int)(size.Width + 20f))
                     rowHeaderWidth = (int)(size.Width + 20f);
             }
+            graphics.Dispose();
             RowHeadersWidth = rowHeaderWidth;
         }
 
@@ -322,6 +324,7 @@ namespace AutoReclosingHelp
                 if (minColumnWidth < (int)(size.Width + 20f))
                     minColumnWidth = (int)(size.Width + 20f);
             }
+            graphics.Dispose();
             // Even share of the remaining width, raised to the widest caption plus padding so no
             // caption is cut.
             columnWidth = (maxWidth - rowHeaderWidth) / columnCaptions.Length;
@@ -363,6 +366,7 @@ namespace AutoReclosingHelp
                     Columns[e.ColumnIndex].HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
                 else
                     Columns[e.ColumnIndex].HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
+                graphics.Dispose();
                 // Clearing the current cell keeps the header click from leaving a cell in edit
                 // mode.
                 CurrentCell = null;
@@ -435,6 +439,7 @@ namespace AutoReclosingHelp
             else
                 brush = new SolidBrush(Red);
             e.Graphics.DrawString(rowCaptions[e.RowIndex], this.Font, brush, (float)(e.RowBounds.Location.X + 10), e.RowBounds.Location.Y + (e.RowBounds.Height - size.Height) / 2f);
+            brush.Dispose();
         }
 
         public delegate void ColumnHeaderTextChanged(object source, string[] columnHeaders);

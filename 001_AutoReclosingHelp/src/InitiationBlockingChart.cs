@@ -66,6 +66,7 @@ namespace AutoReclosingHelp
                 column.Width = columnWidth;
                 Graphics graphics = this.CreateGraphics();
                 SizeF size = graphics.MeasureString(columnCaptions[i], this.Font);
+                graphics.Dispose();
                 if (size.Width > columnWidth)
                     column.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
                 else
@@ -119,6 +120,7 @@ namespace AutoReclosingHelp
                             Graphics graphics = this.CreateGraphics();
                             int width = Columns[shotNumberCBB[cbb] - 1].Width;
                             SizeF size = graphics.MeasureString(cell.Value.ToString(), this.Font);
+                            graphics.Dispose();
                             // When the list no longer fits, the "CBB" prefix is dropped once,
                             // giving " 2,5"; the StartsWith test keeps it from being cut again.
                             if (width < (int)size.Width && cell.Value.ToString().StartsWith("CBB"))
@@ -174,6 +176,7 @@ namespace AutoReclosingHelp
                 if (rowHeaderWidth < (int)(size.Width + 20f))
                     rowHeaderWidth = (int)(size.Width + 20f);
             }
+            graphics.Dispose();
             RowHeadersWidth = rowHeaderWidth;
         }
 
@@ -215,6 +218,7 @@ namespace AutoReclosingHelp
                 Rows[e.RowIndex].HeaderCell.Style.ForeColor = RowHeadersDefaultCellStyle.ForeColor;
             }
             e.Graphics.DrawString(caption, this.Font, brush, e.RowBounds.Location.X + (RowHeadersWidth / 2 - size.Width / 2f), e.RowBounds.Location.Y + (e.RowBounds.Height - size.Height) / 2f);
+            brush.Dispose();
         }
     }
 }

@@ -103,6 +103,8 @@ namespace AutoReclosingHelp
 
             printDocument = new PrintDocument();
             printDocument.PrintPage += new PrintPageEventHandler(this.printDocument_PrintPage);
+            // Every job, the preview's own print button's too, starts at the first block.
+            printDocument.BeginPrint += delegate { printCounter = 0; };
             printDocument.DefaultPageSettings.Margins = new Margins(PRINT_MARGIN, PRINT_MARGIN, PRINT_MARGIN, PRINT_MARGIN);
 
             simulationButtonUncheckedBackColor = Color.LightGray;
@@ -270,6 +272,7 @@ namespace AutoReclosingHelp
             buildingBlocksSettingsLabel.Location = new Point(MARGIN_WIDTH, toolBar.Height + MARGIN_HEIGHT);
             Graphics g = this.CreateGraphics();
             buildingBlocksSettingsLabel.Height = (int)g.MeasureString(buildingBlocksSettingsLabel.Text, this.Font).Height;
+            g.Dispose();
             this.Controls.Add(buildingBlocksSettingsLabel);
 
             buildingBlockSettingsColumnCaptions = new string[1];
@@ -319,6 +322,7 @@ namespace AutoReclosingHelp
             initSettingsLabel.Location = new Point((2 * MARGIN_WIDTH) + buildingBlocksSettingsChart.ColumnWidthSum, toolBar.Height + MARGIN_HEIGHT);
             Graphics g = this.CreateGraphics();
             initSettingsLabel.Height = (int)g.MeasureString(initSettingsLabel.Text, this.Font).Height;
+            g.Dispose();
             this.Controls.Add(initSettingsLabel);
 
             initSettingsColumnCaptions = new string[7];
@@ -423,6 +427,7 @@ namespace AutoReclosingHelp
                     simulationInitButtons[i].TextAlign = ContentAlignment.MiddleLeft;
                 else
                     simulationInitButtons[i].TextAlign = ContentAlignment.MiddleCenter;
+                g.Dispose();
 
                 simulationInitButtonStates[i] = simulationInitButtons[i].Checked;
             }
@@ -444,6 +449,7 @@ namespace AutoReclosingHelp
             initiationChartLabel.Location = new Point(MARGIN_WIDTH, MARGIN_HEIGHT);
             Graphics g1 = this.CreateGraphics();
             initiationChartLabel.Height = (int)g1.MeasureString(initiationChartLabel.Text, this.Font).Height;
+            g1.Dispose();
             chartsTabPage.Controls.Add(initiationChartLabel);
 
             initiationAndBlockingChartColumnCaptions = new string[5];
@@ -468,6 +474,7 @@ namespace AutoReclosingHelp
             blockingChartLabel.Location = new Point((simulationTab.Width / 2) + 5, MARGIN_HEIGHT);
             Graphics g2 = this.CreateGraphics();
             blockingChartLabel.Height = (int)g2.MeasureString(blockingChartLabel.Text, this.Font).Height;
+            g2.Dispose();
             chartsTabPage.Controls.Add(blockingChartLabel);
 
             blockingChartRowCaptions = new string[6];
@@ -625,19 +632,21 @@ namespace AutoReclosingHelp
              writer.Write(commentTextBox.Text);
         }
 
-        private void deleteSampleFile(string fileName)
+        private bool deleteSampleFile(string fileName)
         {
             try
             {
                 // Only file-system errors are caught. The menus are refreshed only on failure, so
                 // after a successful delete the caller has to update the menu items itself.
                 File.Delete(samplesFolder + Path.DirectorySeparatorChar + fileName);
+                return true;
             }
             catch (Exception)
             {
                 MessageBox.Show(this, resourceManager.GetString("deleteSampleError"),
                                 resourceManager.GetString("error"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 setSamplesToMenu(openSamplesDropDownButton, openSamplesMenuItem);
+                return false;
             }
         }
 
@@ -975,10 +984,9 @@ namespace AutoReclosingHelp
 
                     DialogResult dialogResult = MessageBox.Show(this, resourceManager.GetString("confirmSampleFileDeleteText") + " '" + deleteFileName + "'" + resourceManager.GetString("questionMark"),
                                   resourceManager.GetString("confirmSampleFileDeleteCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                    if (dialogResult == DialogResult.Yes)
+                    // The list item is removed only when deleteSampleFile deleted the file.
+                    if (dialogResult == DialogResult.Yes && deleteSampleFile(deleteFileName))
                     {
-                        // The list item is removed even if deleteSampleFile reported an error.
-                        deleteSampleFile(deleteFileName);
                         ((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems.RemoveAt(sampleMenuItemSelectedToBeRemoved);
                         if (((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems.Count == 0)
                         {
@@ -1138,6 +1146,7 @@ namespace AutoReclosingHelp
                 printPreviewDialog.Document = printDocument;
 
                 printPreviewDialog.ShowDialog(this);
+                printPreviewDialog.Dispose();
             }
             catch
             {
@@ -1232,6 +1241,7 @@ namespace AutoReclosingHelp
             {
                 Graphics g = this.CreateGraphics();
                 SizeF size = g.MeasureString(columnHeaders[i], this.Font);
+                g.Dispose();
                 if (size.Width > simulationInitButtons[i].Width)
                     simulationInitButtons[i].TextAlign = ContentAlignment.MiddleLeft;
                 else
@@ -1439,6 +1449,7 @@ namespace AutoReclosingHelp
                 Bitmap bitmap = new Bitmap(simulationGraphPanel.Width, simulationGraphPanel.Height);
                 simulationGraphPanel.DrawToBitmap(bitmap, new Rectangle(0, 0, simulationGraphPanel.Width, simulationGraphPanel.Height));
                 e.Graphics.DrawImage(bitmap, (float)(e.MarginBounds.Left + simulationInitButtons[0].Width + MARGIN_WIDTH), y);
+                bitmap.Dispose();
 
                 printCounter++;
                 y = y + simulationGraphPanel.Height + SPACE_BETWEEN_PRINT_CONTROLS;

@@ -105,7 +105,7 @@ namespace AutoReclosingHelp
 				if (graphics.MeasureString(CBBString+0, new Font("Arial", fontSize)).Width>stringShotSize.Width)
 				{
 					def2 = CBBString + 0;
-					stringShotSize = graphics.MeasureString(CBBString, new Font("Arial", fontSize));
+					stringShotSize = graphics.MeasureString(CBBString + 0, new Font("Arial", fontSize));
 				}
 				if (graphics.MeasureString(finalTripString, new Font("Arial", fontSize)).Width > stringShotSize.Width)
 				{
@@ -114,8 +114,8 @@ namespace AutoReclosingHelp
 				}
 				// Shrinks the font one point at a time until the widest shot label plus a 10 px
 				// margin fits in one eighth of the width left after the open/close label column,
-				// so every shot segment fits across the panel.
-				while ((stringShotSize.Width + 10) > ((Width - stringCBCloseSize.Width) / 8))
+				// so every shot segment fits across the panel, or until the font is down to 1 point.
+				while (fontSize > 1 && (stringShotSize.Width + 10) > ((Width - stringCBCloseSize.Width) / 8))
 				{
 					fontSize--; stringCBCloseSize = graphics.MeasureString(def, new Font("Arial", fontSize));
 					stringShotSize = graphics.MeasureString(def2, new Font("Arial", fontSize));
@@ -130,6 +130,7 @@ namespace AutoReclosingHelp
 				lowerTextYCoord = (int)(lowerLineYCoord - stringShotSize.Height);
 				drawFont = new Font("Arial", fontSize);
 				inited = true;
+				graphics.Dispose();
 			}
 			//перерисовываем
 			Invalidate();
