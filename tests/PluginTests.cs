@@ -192,6 +192,10 @@ namespace Tests
             TigerObject tiger;
             Kernel kernel = Load(LDToolProject(), out tiger);
             NavigatorObject relay = kernel.Find("Relay 1");
+            // A setting the host hands as a number is written with a point under a comma locale.
+            relay.EditedParameters["LD0.MPDIF1.LoSet.setVal_SG_1"] = 0.5;
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             List<string> messages = new List<string>();
             Action<PCMToolMessage> posted = m => messages.Add(m.Text);
             PCMToolMessage.Posted += posted;
@@ -202,6 +206,7 @@ namespace Tests
             finally
             {
                 PCMToolMessage.Posted -= posted;
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
             string path = Path.Combine(kernel.PCMDataLocation, "Differential Characteristics Tool", "RED615Tool_LD.xml");
             Assert.Contains("The LD tool file was saved to " + path, messages);
@@ -209,6 +214,7 @@ namespace Tests
             XmlDocument document = new XmlDocument();
             document.Load(path);
             Assert.Equal("30", document.SelectSingleNode("//SettingGroup[@Name='Setting group 3']/HighOperateValue").InnerText);
+            Assert.Equal("0.5", document.SelectSingleNode("//SettingGroup[@Name='Setting group 1']/LowOperateValue").InnerText);
             XmlNodeList records = document.SelectNodes("//FaultRecord");
             Assert.Equal(2, records.Count);
             Assert.Equal("2015-03-02T10-30:45", records[1].SelectSingleNode("Time").InnerText);
@@ -232,6 +238,11 @@ namespace Tests
             Assert.Equal("Error", error);
             Assert.Equal("1", relay.Relay.Values["LD0.FLTMSTA1.SelRow.Oper.ctlVal"].ToString());
             Assert.Equal("0", relay.Relay.Values["LD0.LLN0.SGCB.CnfEdit"].ToString());
+            Assert.False(relay.Relay.SessionOpen);
+
+            // A failing read of the record count is thrown on, with the session ended.
+            relay.Relay.Values.Remove("LD0.FLTMSTA1.SelRow.maxVal");
+            Assert.Throws<System.Reflection.TargetInvocationException>(() => Call(tiger, "CreateLDToolFile", template, relay));
             Assert.False(relay.Relay.SessionOpen);
         }
 

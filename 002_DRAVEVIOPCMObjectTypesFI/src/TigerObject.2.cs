@@ -80,22 +80,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         switch (node2.Name)
                         {
                             case "HighOperateValue":
-                                // ToString uses the current culture, so these values may carry a
-                                // comma decimal separator. The fault record values further down
-                                // are always written with a point.
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_1", true).GetValue().ToString();
+                                // Written with a point, as the fault record values further down
+                                // are, whatever the current culture.
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_1", true).GetValue(), decimalPoint);
                                 break;
                             case "LowOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_1", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_1", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection1":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_1", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_1", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_1", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_1", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_1", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_1", true).GetValue(), decimalPoint);
                                 break;
                             // SlopeSection3 is left as it is in the template. No project parameter
                             // is copied into it.
@@ -123,19 +122,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         switch (node2.Name)
                         {
                             case "HighOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_2", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_2", true).GetValue(), decimalPoint);
                                 break;
                             case "LowOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_2", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_2", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection1":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_2", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_2", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_2", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_2", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_2", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_2", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection3":
                                 break;
@@ -154,19 +153,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         switch (node2.Name)
                         {
                             case "HighOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_3", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_3", true).GetValue(), decimalPoint);
                                 break;
                             case "LowOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_3", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_3", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection1":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_3", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_3", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_3", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_3", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_3", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_3", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection3":
                                 break;
@@ -185,19 +184,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         switch (node2.Name)
                         {
                             case "HighOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_4", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_4", true).GetValue(), decimalPoint);
                                 break;
                             case "LowOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_4", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_4", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection1":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_4", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_4", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_4", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_4", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_4", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_4", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection3":
                                 break;
@@ -216,19 +215,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         switch (node2.Name)
                         {
                             case "HighOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_5", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_5", true).GetValue(), decimalPoint);
                                 break;
                             case "LowOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_5", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_5", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection1":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_5", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_5", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_5", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_5", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_5", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_5", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection3":
                                 break;
@@ -247,19 +246,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         switch (node2.Name)
                         {
                             case "HighOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_6", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.HiSet.setVal_SG_6", true).GetValue(), decimalPoint);
                                 break;
                             case "LowOperateValue":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_6", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.LoSet.setVal_SG_6", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection1":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_6", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn1.setMag.f_SG_6", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_6", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.SpeScn2.setMag.f_SG_6", true).GetValue(), decimalPoint);
                                 break;
                             case "EndSection2":
-                                node2.InnerXml = parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_6", true).GetValue().ToString();
+                                node2.InnerXml = Convert.ToString(parameterServer.GetEditedParameter(iednso, "LD0.MPDIF1.EndScn2.setMag.f_SG_6", true).GetValue(), decimalPoint);
                                 break;
                             case "SlopeSection3":
                                 break;
@@ -324,9 +323,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             }
             catch (Exception ex)
             {
-                // The failure is logged with its stack trace and then thrown again to the caller.
-                // No null is returned on this path.
+                // The failure is logged with its stack trace, the session is ended, and the
+                // exception is thrown again to the caller. No null is returned on this path.
                 new PCMToolMessage("Failed to get number of fault records! " + ex.Message + " " + ex.StackTrace, Category.Exception);
+                communicationWrapper.EndSession();
                 throw ex;
             }
 

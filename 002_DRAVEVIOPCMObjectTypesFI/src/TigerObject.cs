@@ -72,15 +72,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         private void getProps_Click(object sender, PCMVerbEventArgs e)
         {
             // Dividing by 10000 turns a 100-nanosecond tick count into whole milliseconds,
-            // truncating the remainder; for example, 123456789 ticks becomes 12345 ms. The fields
-            // are overwritten in place, so each run divides the stored totals again and later runs
-            // report smaller figures.
-            extraMenuBuilding = extraMenuBuilding / 10000;
-            fileReadTime = fileReadTime / 10000;
-            parameterTypeDataReading = parameterTypeDataReading / 10000;
-            menuTypeDataReading = menuTypeDataReading / 10000;
-            parameterReaderReading = parameterReaderReading / 10000;
-            menubuilder = menubuilder / 10000;
+            // truncating the remainder; for example, 123456789 ticks becomes 12345 ms. The stored
+            // totals stay in ticks, so each run reports all the time collected so far.
+            long extraMenuBuildingMs = extraMenuBuilding / 10000;
+            long fileReadTimeMs = fileReadTime / 10000;
+            long parameterTypeDataReadingMs = parameterTypeDataReading / 10000;
+            long menuTypeDataReadingMs = menuTypeDataReading / 10000;
+            long parameterReaderReadingMs = parameterReaderReading / 10000;
+            long menubuilderMs = menubuilder / 10000;
 
             IPCMConfigurationDataServer cds = (IPCMConfigurationDataServer)e.Nso.Kernel.GetServiceTool("ConfigurationDataServer");
             // A handler is attached on every invocation and never detached in this method, so
@@ -90,12 +89,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             // The first message carries the object name and caption as context. The lines that
             // follow carry only the category.
             new PCMToolMessage("Times used on this PCM session for this object for collecting parameter typedata:", Category.Info, Name, e.Nso.Caption);
-            new PCMToolMessage("File access took: " + fileReadTime + "ms.", Category.Info);
-            new PCMToolMessage("Extra menu bulding took: " + extraMenuBuilding + "ms.", Category.Info);
-            new PCMToolMessage("Parameter type data reading took: " + parameterTypeDataReading + "ms.", Category.Info);
-            new PCMToolMessage("Menu type data reading took: " + menuTypeDataReading + "ms.", Category.Info);
-            new PCMToolMessage("Parameter reader reading took: " + parameterReaderReading + "ms.", Category.Info);
-            new PCMToolMessage("Menu builder took: " + menubuilder + "ms.", Category.Info);
+            new PCMToolMessage("File access took: " + fileReadTimeMs + "ms.", Category.Info);
+            new PCMToolMessage("Extra menu bulding took: " + extraMenuBuildingMs + "ms.", Category.Info);
+            new PCMToolMessage("Parameter type data reading took: " + parameterTypeDataReadingMs + "ms.", Category.Info);
+            new PCMToolMessage("Menu type data reading took: " + menuTypeDataReadingMs + "ms.", Category.Info);
+            new PCMToolMessage("Parameter reader reading took: " + parameterReaderReadingMs + "ms.", Category.Info);
+            new PCMToolMessage("Menu builder took: " + menubuilderMs + "ms.", Category.Info);
 
 
             new PCMToolMessage("Parameter outer loop: " + parameterLooperCount + " Parameter inner loop: " + parameterInnerLooperCount, Category.Info);
@@ -339,8 +338,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     f.Controls.Add(pb1);
                     f.Controls.Add(pb2);
                     f.Controls.Add(pb3);
-                    // ShowDialog blocks until the window is closed. The form is not disposed here.
+                    // ShowDialog blocks until the window is closed; the form is disposed then.
                     f.ShowDialog();
+                    f.Dispose();
                 }
                 
             }

@@ -187,7 +187,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                     RegistryKey subKey = regKey.OpenSubKey(KeyPath);
                     
                     if (subKey != null)
+                    {
                         val = subKey.GetValue(KeyName);
+                        subKey.Close();
+                    }
+                    regKey.Close();
                 }
             }
             catch (ArgumentException argEx)
