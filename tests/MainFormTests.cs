@@ -40,7 +40,7 @@ namespace Tests
         private static void ClickCell(InitBlockSettingsChart chart, int column, int row)
         {
             chart.CurrentCell = chart.Rows[row].Cells[column];
-            Call(chart, "SVInitBlockSettingsChart_CellClick", chart, new DataGridViewCellEventArgs(column, row));
+            Call(chart, "InitBlockSettingsChart_CellClick", chart, new DataGridViewCellEventArgs(column, row));
         }
 
         /// <summary>Clicks a column header of the shown grid with the real mouse.</summary>

@@ -68,21 +68,21 @@ namespace AutoReclosingHelp
             ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
             // Double click is routed to the same handler as single click, so each click of a
             // double click toggles the checkbox once more.
-            CellDoubleClick += new DataGridViewCellEventHandler(SVInitBlockSettingsChart_CellClick);
-            CellClick += new DataGridViewCellEventHandler(SVInitBlockSettingsChart_CellClick);
+            CellDoubleClick += new DataGridViewCellEventHandler(InitBlockSettingsChart_CellClick);
+            CellClick += new DataGridViewCellEventHandler(InitBlockSettingsChart_CellClick);
             // Mono raises no CellClick for a header cell, only ColumnHeaderMouseClick: on Mono that
             // is handed on to the same handler as a header click (row -1), and the header is then
             // repainted, which Mono leaves undone after the modal comment dialog.
             if (Type.GetType("Mono.Runtime") != null)
                 ColumnHeaderMouseClick += delegate(object sender, DataGridViewCellMouseEventArgs e)
                 {
-                    SVInitBlockSettingsChart_CellClick(sender, new DataGridViewCellEventArgs(e.ColumnIndex, -1));
+                    InitBlockSettingsChart_CellClick(sender, new DataGridViewCellEventArgs(e.ColumnIndex, -1));
                     InvalidateColumn(e.ColumnIndex);
                 };
-            CurrentCellDirtyStateChanged += new EventHandler(SVInitBlockInputChart_CurrentCellDirtyStateChanged);
-            EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(SVInitBlockInputChart_EditingControlShowing);
-            RowPostPaint += new DataGridViewRowPostPaintEventHandler(SVInitBlockInputChart_RowPostPaint);
-            this.LostFocus += new EventHandler(SVInitBlockSettingsChart_LostFocus);
+            CurrentCellDirtyStateChanged += new EventHandler(InitBlockSettingsChart_CurrentCellDirtyStateChanged);
+            EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(InitBlockSettingsChart_EditingControlShowing);
+            RowPostPaint += new DataGridViewRowPostPaintEventHandler(InitBlockSettingsChart_RowPostPaint);
+            this.LostFocus += new EventHandler(InitBlockSettingsChart_LostFocus);
 
             // 64 choices cover every combination of the six checkbox bits, 0 through 63.
             string[] comboBoxItems = new string[64];
@@ -341,12 +341,12 @@ namespace AutoReclosingHelp
             columnHeaderTextChanged(this, columnHeaders);
         }
 
-        private void SVInitBlockSettingsChart_LostFocus(object sender, EventArgs e)
+        private void InitBlockSettingsChart_LostFocus(object sender, EventArgs e)
         {
             ClearSelection();
         }
 
-        private void SVInitBlockSettingsChart_CellClick(object sender, DataGridViewCellEventArgs e)
+        private void InitBlockSettingsChart_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             // A row index below zero means a column header; column 0 (the number) has no comment
             // to edit.
@@ -389,7 +389,7 @@ namespace AutoReclosingHelp
             }
         }
 
-        private void SVInitBlockInputChart_CurrentCellDirtyStateChanged(object sender, EventArgs e)
+        private void InitBlockSettingsChart_CurrentCellDirtyStateChanged(object sender, EventArgs e)
         {
             // Commits the edit at once so the combo box choice takes effect without leaving the
             // cell.
@@ -403,7 +403,7 @@ namespace AutoReclosingHelp
             }
         }
 
-        private void SVInitBlockInputChart_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        private void InitBlockSettingsChart_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
             // Mono raises no CurrentCellDirtyStateChanged for a combo box choice, so the choice is
             // taken when the user commits it in the combo box.
@@ -426,7 +426,7 @@ namespace AutoReclosingHelp
             }
         }
 
-        private void SVInitBlockInputChart_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
+        private void InitBlockSettingsChart_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
             // Cells and header are painted first, then the caption is drawn over the header with
             // the row's colour, since the header content itself is not painted.

@@ -153,7 +153,7 @@ namespace AutoReclosingHelp
             this.TopMost = true;
 
             this.Load += new EventHandler(Form_Load);
-            this.Shown += new EventHandler(this.SVMainForm_Shown);
+            this.Shown += new EventHandler(this.MainForm_Shown);
 
             // The menu bar must be built before the toolbar, because setSamplesToMenu fills
             // openSamplesMenuItem and toggles deleteMenuItem, and both of those are created in
@@ -832,7 +832,7 @@ namespace AutoReclosingHelp
             base.Dispose(disposing);
         }
 
-        private void SVMainForm_Shown(object sender, System.EventArgs e)
+        private void MainForm_Shown(object sender, System.EventArgs e)
         {
             // Clears the initial cell selection so no grid appears focused or highlighted when the
             // form first opens.
@@ -846,10 +846,9 @@ namespace AutoReclosingHelp
         private void Form_Load(object sender, EventArgs e)
         {
             Point p = new Point();
-            // The 370 is half of MAX_WINDOW_WIDTH, which centres a window of full width
-            // horizontally.
+            // Half of MAX_WINDOW_WIDTH centres a window of full width horizontally.
             if (Screen.GetWorkingArea(this).Width > MAX_WINDOW_WIDTH)
-                p.X = Screen.GetWorkingArea(this).Width / 2 - 370;
+                p.X = Screen.GetWorkingArea(this).Width / 2 - MAX_WINDOW_WIDTH / 2;
             else
                 p.X = 0;
 
@@ -901,7 +900,7 @@ namespace AutoReclosingHelp
                 int cursorX = 0;
                 for (int i = 0; i < openSamplesButtonIndexInToolbar; i++)
                     cursorX += toolBar.Items[i].Width;
-                cursorX = cursorX + e.X + MARGIN_HEIGHT;
+                cursorX = cursorX + e.X + MARGIN_WIDTH;
                 int cursorY = toolBar.Items[openSamplesButtonIndexInToolbar].Height + (sampleMenuItemSelectedToBeRemoved * ((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems[sampleMenuItemSelectedToBeRemoved].Height) + e.Y;
 
                 deleteSampleContextMenu.Show(this, new Point(cursorX, cursorY));
@@ -1281,11 +1280,11 @@ namespace AutoReclosingHelp
             {
                 if (!printerInited)
                 {
-                    float cellsHeight = e.Graphics.MeasureString(resourceManager.GetString("printCaption1"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point)).Height + 30;
+                    float captionHeight = e.Graphics.MeasureString(resourceManager.GetString("printCaption1"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point)).Height + 30;
                     // If the caption plus half of the grid does not fit, the whole block moves to
                     // the next page. This avoids leaving a heading stranded at the bottom of a
                     // page.
-                    if (e.MarginBounds.Bottom - y < cellsHeight + (buildingBlocksSettingsChart.Height / 2))
+                    if (e.MarginBounds.Bottom - y < captionHeight + (buildingBlocksSettingsChart.Height / 2))
                     {
                         e.HasMorePages = true;
                         return;
@@ -1293,7 +1292,7 @@ namespace AutoReclosingHelp
 
                     e.Graphics.DrawString(resourceManager.GetString("printCaption1"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point),
                         new SolidBrush(Color.Black), new Point(e.MarginBounds.Left, (int)y));
-                    y = y + cellsHeight;
+                    y = y + captionHeight;
 
                     dataGridViewPrinter = new DataGridViewPrinter(this.buildingBlocksSettingsChart, printDocument, false, true, "AR sequence",
                                                                   new Font("Tahoma", 12, FontStyle.Bold, GraphicsUnit.Point),
@@ -1391,11 +1390,11 @@ namespace AutoReclosingHelp
 
             if (printCounter == 3)
             {
-                float cellsHeight = e.Graphics.MeasureString(resourceManager.GetString("printCaption2"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point)).Height + 30;
+                float captionHeight = e.Graphics.MeasureString(resourceManager.GetString("printCaption2"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point)).Height + 30;
                 // The graph is drawn as a single bitmap and cannot be split, so both the caption
                 // and the whole panel height must fit on the page, otherwise the block moves to
                 // the next page.
-                if (e.MarginBounds.Bottom - y < cellsHeight + simulationGraphPanel.Height)
+                if (e.MarginBounds.Bottom - y < captionHeight + simulationGraphPanel.Height)
                 {
                     e.HasMorePages = true;
                     return;
@@ -1403,7 +1402,7 @@ namespace AutoReclosingHelp
 
                 e.Graphics.DrawString(resourceManager.GetString("printCaption2"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point),
                   new SolidBrush(Color.Black), new Point(e.MarginBounds.Left, (int)y));
-                y = y + cellsHeight;
+                y = y + captionHeight;
 
                 // This second check covers the case where the caption itself pushed the remaining
                 // space below the panel height.
@@ -1435,10 +1434,10 @@ namespace AutoReclosingHelp
                     e.Graphics.FillRectangle(new SolidBrush(simulationInitButtons[i].BackColor), e.MarginBounds.Left + 1,
                         (int)(y + (i * (simulationInitButtons[i].Height + 5))) + 1, simulationInitButtons[i].Width - 2, simulationInitButtons[i].Height - 2);
 
-                    SizeF heightOfString = e.Graphics.MeasureString(simulationInitButtons[i].Text, simulationInitButtons[i].Font);
+                    SizeF stringSize = e.Graphics.MeasureString(simulationInitButtons[i].Text, simulationInitButtons[i].Font);
 
-                    RectangleF rect = new RectangleF(e.MarginBounds.Left, (int)(y + (i * (simulationInitButtons[i].Height + 5))) + (simulationInitButtons[i].Height / 2 - heightOfString.Height / 2), simulationInitButtons[i].Width, heightOfString.Height);
-                    if (heightOfString.Width > simulationInitButtons[i].Width)
+                    RectangleF rect = new RectangleF(e.MarginBounds.Left, (int)(y + (i * (simulationInitButtons[i].Height + 5))) + (simulationInitButtons[i].Height / 2 - stringSize.Height / 2), simulationInitButtons[i].Width, stringSize.Height);
+                    if (stringSize.Width > simulationInitButtons[i].Width)
                         stringFormat.Alignment = StringAlignment.Near;
                     else
                         stringFormat.Alignment = StringAlignment.Center;
@@ -1521,17 +1520,17 @@ namespace AutoReclosingHelp
             {
                 if (!printerInited)
                 {
-                    float cellsHeight = e.Graphics.MeasureString(resourceManager.GetString("printCaption3"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point)).Height + 30;
+                    float captionHeight = e.Graphics.MeasureString(resourceManager.GetString("printCaption3"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point)).Height + 30;
                     // The comment caption is only drawn if it fits with at least
                     // SPACE_BETWEEN_PRINT_CONTROLS of room left for text beneath it.
-                    if (e.MarginBounds.Bottom - y < cellsHeight + SPACE_BETWEEN_PRINT_CONTROLS)
+                    if (e.MarginBounds.Bottom - y < captionHeight + SPACE_BETWEEN_PRINT_CONTROLS)
                     {
                         e.HasMorePages = true;
                         return;
                     }
                     e.Graphics.DrawString(resourceManager.GetString("printCaption3"), new Font("Tahoma", 14, FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point),
                          new SolidBrush(Color.Black), new Point(e.MarginBounds.Left, (int)y));
-                    y = y + cellsHeight;
+                    y = y + captionHeight;
 
                     // The TextBoxPrinter is given the starting y only once. Later pages rely on
                     // the printer's own position tracking.

@@ -91,25 +91,25 @@ namespace AutoReclosingHelp
 			if (!inited)
 			{
 				int fontSize = 26;
-				string def = CBCloseString;
-				string def2 = shotString+0;
+				string widestCBString = CBCloseString;
+				string widestShotString = shotString+0;
 				SizeF stringCBCloseSize = graphics.MeasureString(CBCloseString, new Font("Arial", fontSize));
 				SizeF stringShotSize = graphics.MeasureString(shotString+0, new Font("Arial", fontSize));
 				// The label column is sized by whichever of the close and open strings is wider,
 				// and that string is what the shrink loop remeasures.
 				if (graphics.MeasureString(CBOpenString, new Font("Arial", fontSize)).Width>stringCBCloseSize.Width)
 				{
-					def = CBOpenString;
+					widestCBString = CBOpenString;
 					stringCBCloseSize = graphics.MeasureString(CBOpenString, new Font("Arial", fontSize));
 				}
 				if (graphics.MeasureString(CBBString+0, new Font("Arial", fontSize)).Width>stringShotSize.Width)
 				{
-					def2 = CBBString + 0;
+					widestShotString = CBBString + 0;
 					stringShotSize = graphics.MeasureString(CBBString + 0, new Font("Arial", fontSize));
 				}
 				if (graphics.MeasureString(finalTripString, new Font("Arial", fontSize)).Width > stringShotSize.Width)
 				{
-					def2 = finalTripString;
+					widestShotString = finalTripString;
 					stringShotSize = graphics.MeasureString(finalTripString, new Font("Arial", fontSize));
 				}
 				// Shrinks the font one point at a time until the widest shot label plus a 10 px
@@ -117,8 +117,8 @@ namespace AutoReclosingHelp
 				// so every shot segment fits across the panel, or until the font is down to 1 point.
 				while (fontSize > 1 && (stringShotSize.Width + 10) > ((Width - stringCBCloseSize.Width) / 8))
 				{
-					fontSize--; stringCBCloseSize = graphics.MeasureString(def, new Font("Arial", fontSize));
-					stringShotSize = graphics.MeasureString(def2, new Font("Arial", fontSize));
+					fontSize--; stringCBCloseSize = graphics.MeasureString(widestCBString, new Font("Arial", fontSize));
+					stringShotSize = graphics.MeasureString(widestShotString, new Font("Arial", fontSize));
 				}
 				shotLineWidth = (int)stringShotSize.Width;
 				// Line and text rows are computed once here from the final font height and reused
@@ -253,8 +253,7 @@ namespace AutoReclosingHelp
 			if (shotPointer > 0)
 				CBBString = this.CBBString + CBB;
 			//рассчитываем высоту и ширину обозначения ОАПВ (и блоков в зеленой строчке)
-			SizeF stringSizeShot;
-			stringSizeShot = graphics.MeasureString(shotString, drawFont);
+			SizeF stringSizeShot = graphics.MeasureString(shotString, drawFont);
 			SizeF stringSizeCBB = graphics.MeasureString(CBBString, drawFont);
 			//отрисовываем обозначения
 			graphics.DrawString(shotString, drawFont, textDrawBrush, currentDrawXCoord - (int)(stringSizeShot.Width / 2)+shotLineWidth/2, upperTextYCoord);
