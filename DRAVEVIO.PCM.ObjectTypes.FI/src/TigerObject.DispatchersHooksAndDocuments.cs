@@ -79,8 +79,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             // A new dispatcher is returned on every call, so no dispatcher state is shared between
             // transactions.
-            Tiger.CRW.TransactionDispatcher ret_val = new Tiger.CRW.TransactionDispatcher();
-            return ret_val;
+            return new Tiger.CRW.TransactionDispatcher();
         }
         #endregion
         #region IEDUM
@@ -88,16 +87,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         // A fresh IEDUM dispatcher is created on each request. No instance is cached.
         public DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.IIEDUMDispatcher GetIEDUMDispatcher()
         {
-            Tiger.IEDUM.IEDUMDispatcher retval;
-            retval = new Tiger.IEDUM.IEDUMDispatcher();
-            return retval;
+            return new Tiger.IEDUM.IEDUMDispatcher();
         }
 
 
         public DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.IIEDUMTypeDataBroker GetIEDUMTypeDataBroker()
         {
             // A new type-data broker instance is also created per call.
-            return (DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.IIEDUMTypeDataBroker)new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.IEDUM.IEDUMTypeDataBroker();
+            return new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.IEDUM.IEDUMTypeDataBroker();
         }
         #endregion
         #region IPCMProjectHooks Members
@@ -201,7 +198,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             thisAssemblypath = System.IO.Directory.GetParent(thisAssemblypath).Parent.FullName; //checking directory 3 levels above
  
             //Just in case, now also check if the the language is something not known, to allow client to use the english documents also
-            string[] splittedPath = thisAssemblypath.Split(new char[] { '\\' });
             englishDirectoryName = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(thisAssemblypath, standardDirectoryName),"EN"), "IEC");
             // Preferred folder is Documents\<language>\<standard>, both taken from the device
             // object. For example, language "DE" and standard "ANSI" give Documents\DE\ANSI.

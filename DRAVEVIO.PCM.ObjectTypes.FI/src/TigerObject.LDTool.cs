@@ -58,7 +58,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             // Only SettingGroup elements directly under RED615Tool/SettingGroups are visited.
             // Groups are matched by their Name attribute, not by their position, so the order of
             // groups in the template does not matter.
-            xmlList = doc.SelectNodes("/" + "RED615Tool" + "/" + "SettingGroups" + "/" + "SettingGroup");
+            xmlList = doc.SelectNodes("/RED615Tool/SettingGroups/SettingGroup");
 
             RE_615Object_OnProgressMessage(this, resourceManager.GetString("GettingSettingGroups_message"), 2);
             foreach (XmlNode node1 in xmlList)
@@ -272,7 +272,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             }
 
             RE_615Object_OnProgressMessage(this, resourceManager.GetString("GettingFaultRecord_message"), 49);
-            xmlList = doc.SelectNodes("/" + "RED615Tool" + "/" + "FaultRecords" + "/" + "FaultRecord");
+            xmlList = doc.SelectNodes("/RED615Tool/FaultRecords/FaultRecord");
 
             // The first FaultRecord serves as the template for every record. If the template has
             // no FaultRecord, xmlList[0] is null and this line throws.
@@ -299,13 +299,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 // always uses a fixed four records.
                 if (!version.Equals("D") || !(variant.Equals("C") || variant.Equals("B") || variant.Equals("A")))
                 {
-                    List<string> paramter = new List<string>();
+                    List<string> parameterNames = new List<string>();
                     PCMInterfaces.Communication.PCMParameterDescription[] commRes = null;
-                    paramter.Add("LD0.FLTMSTA" + "1" + ".OpCnt.stVal");
-                    paramter.Add("LD0.FLTMSTA" + "1" + ".SelRow.maxVal");
+                    parameterNames.Add("LD0.FLTMSTA1.OpCnt.stVal");
+                    parameterNames.Add("LD0.FLTMSTA1.SelRow.maxVal");
                     // commRes[0] is the operation counter and commRes[1] is the row maximum. The
                     // read list fixes this order.
-                    commRes = communicationWrapper.ReadParameter(iednso, paramter, 5);
+                    commRes = communicationWrapper.ReadParameter(iednso, parameterNames, 5);
                     numberOfRecordsAvailableInIED = Convert.ToInt32(commRes[0].Value);
                     numberOfRecords = Convert.ToInt32(commRes[1].Value);
                     // The number of records to read never exceeds the row maximum the device
@@ -336,19 +336,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (countFaultRecords > numberOfRecords) { countFaultRecords = numberOfRecords; }
             PCMInterfaces.Communication.PCMParameterDescription PCMpar1;
             List<PCMInterfaces.Communication.PCMParameterDescription> writeList1;
-            bool W;
             try
             {
                 //Turn on editing rights
-                List<string> paramter2 = new List<string>();
                 // Editing rights are turned on before any record is selected. Without this, the
                 // row selection write in the loop below would not be accepted. If this write
                 // fails, the session is ended and null is returned before any record is read.
-                paramter2.Add("LD0.LLN0.SGCB.EditSG");
                 PCMpar1 = new PCMInterfaces.Communication.PCMParameterDescription("LD0.LLN0.SGCB.EditSG", 1);
                 writeList1 = new List<PCMInterfaces.Communication.PCMParameterDescription>();
                 writeList1.Add(PCMpar1);
-                W = communicationWrapper.WriteParameter(iednso, writeList1, 5);
+                communicationWrapper.WriteParameter(iednso, writeList1, 5);
                 writeList1.Clear();
             }
             catch (Exception ex)
@@ -441,7 +438,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         PCMpar1 = new PCMInterfaces.Communication.PCMParameterDescription("LD0.FLTMSTA" + 1 + ".SelRow.Oper.ctlVal", i.ToString());
                         writeList1 = new List<PCMInterfaces.Communication.PCMParameterDescription>();
                         writeList1.Add(PCMpar1);
-                        W = communicationWrapper.WriteParameter(iednso, writeList1, 5);
+                        communicationWrapper.WriteParameter(iednso, writeList1, 5);
                         writeList1.Clear();
                     }
                 }
@@ -469,15 +466,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     return null;
                 }
 
-                int temporaryVar = 40;
+                int progress = 40;
                 // The division is integer division. With 32 records the step is 1, so record i
                 // reports 40 + i, which gives 41 to 72. With 4 records the step is 12, which gives
                 // 52, 64, 76 and 88. The value never goes past 90.
-                temporaryVar = (50 / numberOfRecords);
-                temporaryVar = (temporaryVar * i) + 40;
-                RE_615Object_OnProgressMessage(this, resourceManager.GetString("GettingFaultRecord_message") + " " + i, temporaryVar);
+                progress = (50 / numberOfRecords);
+                progress = (progress * i) + 40;
+                RE_615Object_OnProgressMessage(this, resourceManager.GetString("GettingFaultRecord_message") + " " + i, progress);
 
-                XmlNode AClone;
                 // The switch walks the template elements, and all values come from rd of the
                 // current record. Every element name must map to an index that the read list for
                 // this model fills.
@@ -693,8 +689,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 // The clone is taken after the template has been filled, so it holds record i. The
                 // next pass overwrites modelNode, but it does not change clones that were already
                 // appended.
-                AClone = modelNode.Clone();
-                parentNode.AppendChild(AClone);
+                parentNode.AppendChild(modelNode.Clone());
             }
 
 
@@ -706,11 +701,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 PCMpar1 = new PCMInterfaces.Communication.PCMParameterDescription("LD0.FLTMSTA1.SelRow.Oper.ctlVal", 1);
                 writeList1 = new List<PCMInterfaces.Communication.PCMParameterDescription>();
                 writeList1.Add(PCMpar1);
-                W = communicationWrapper.WriteParameter(iednso, writeList1, 5);
+                communicationWrapper.WriteParameter(iednso, writeList1, 5);
                 writeList1.Clear();
                 PCMpar1 = new PCMInterfaces.Communication.PCMParameterDescription("LD0.LLN0.SGCB.CnfEdit", 0);
                 writeList1.Add(PCMpar1);
-                W = communicationWrapper.WriteParameter(iednso, writeList1, 5);
+                communicationWrapper.WriteParameter(iednso, writeList1, 5);
                 writeList1.Clear();
             }
             catch (Exception ex)

@@ -132,7 +132,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         housingsString += "\tModuleTypes:\n";
                         foreach(IHardwareModuleType hwt in ht.ModuleTypes)
                         {
-                            IHardwareModuleType zhwt = hwt;
                             // Any exception while describing a single module is swallowed, so one
                             // bad module, such as one with a null FunctionType, leaves its line
                             // out instead of aborting the whole report.
@@ -141,19 +140,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 // Both input and output bitmaps must be present before either is
                                 // kept. If several modules have both, the last one wins, and these
                                 // are the pictures shown below.
-                                if (zhwt.HwModuleBitmapBinaryInputs != null && zhwt.HwModuleBitmapBinaryOutputs != null)
+                                if (hwt.HwModuleBitmapBinaryInputs != null && hwt.HwModuleBitmapBinaryOutputs != null)
                                 {
-                                    housingsString += "\tName: " + zhwt.Name + ", Desc: " + zhwt.Description + ", FunctionType: " + zhwt.FunctionType.Name + ", VariantName: " + zhwt.VariantName + ", Type: " + zhwt.Type + ", BIPath: found something\n";
+                                    housingsString += "\tName: " + hwt.Name + ", Desc: " + hwt.Description + ", FunctionType: " + hwt.FunctionType.Name + ", VariantName: " + hwt.VariantName + ", Type: " + hwt.Type + ", BIPath: found something\n";
 
 
                                     // These bitmaps are referenced by the module type, not copied,
                                     // and are later placed in the picture boxes.
-                                    bi = zhwt.HwModuleBitmapBinaryInputs;
-                                    bo = zhwt.HwModuleBitmapBinaryOutputs;
+                                    bi = hwt.HwModuleBitmapBinaryInputs;
+                                    bo = hwt.HwModuleBitmapBinaryOutputs;
                                 }
                                 else
                                 {
-                                    housingsString += "\tName: " + zhwt.Name + ", Desc: " + zhwt.Description + ", FunctionType: " + zhwt.FunctionType.Name + ", VariantName: " + zhwt.VariantName + ", Type: " + zhwt.Type + ", BIPath: null\n";
+                                    housingsString += "\tName: " + hwt.Name + ", Desc: " + hwt.Description + ", FunctionType: " + hwt.FunctionType.Name + ", VariantName: " + hwt.VariantName + ", Type: " + hwt.Type + ", BIPath: null\n";
                                 }
                             }
                             catch
@@ -196,36 +195,34 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                         foreach (IChannelType ct in hwt.BinaryInputChannelTypeDescriptors)
                         {
-                            IChannelType zct = ct;
-                            hwModulesString += "\tChannel name: " + zct.Name + ", Desc: " + zct.Description + ", InternalTypeName: " + zct.InternalTypeName +
-                                ", Direction: " + zct.Direction.ToString() + "\n";
+                            hwModulesString += "\tChannel name: " + ct.Name + ", Desc: " + ct.Description + ", InternalTypeName: " + ct.InternalTypeName +
+                                ", Direction: " + ct.Direction.ToString() + "\n";
 
                             //Collision check
-                            if (guids.ContainsKey(zct.TypeObjectId.ToString()))
+                            if (guids.ContainsKey(ct.TypeObjectId.ToString()))
                             {
-                                collisionString += "\nSame guids in HWChannel " + zct.InternalTypeName + " and " + guids[zct.TypeObjectId.ToString()];
+                                collisionString += "\nSame guids in HWChannel " + ct.InternalTypeName + " and " + guids[ct.TypeObjectId.ToString()];
                             }
                             else
                             {
-                                guids.Add(zct.TypeObjectId.ToString(), "HWChannel " + zct.InternalTypeName);
+                                guids.Add(ct.TypeObjectId.ToString(), "HWChannel " + ct.InternalTypeName);
                             }
                         }
 
                         hwModulesString += "\tBinaryOutput Channels:\n";
                         foreach (IChannelType ct in hwt.BinaryOutputChannelTypeDescriptors)
                         {
-                            IChannelType zct = ct;
-                            hwModulesString += "\tChannel name: " + zct.Name + ", Desc: " + zct.Description + ", InternalTypeName: " + zct.InternalTypeName +
-                                ", Direction: " + zct.Direction.ToString() + "\n";
+                            hwModulesString += "\tChannel name: " + ct.Name + ", Desc: " + ct.Description + ", InternalTypeName: " + ct.InternalTypeName +
+                                ", Direction: " + ct.Direction.ToString() + "\n";
 
                             //Collision check
-                            if (guids.ContainsKey(zct.TypeObjectId.ToString()))
+                            if (guids.ContainsKey(ct.TypeObjectId.ToString()))
                             {
-                                collisionString += "\nSame guids in HWChannel " + zct.InternalTypeName + " and " + guids[zct.TypeObjectId.ToString()];
+                                collisionString += "\nSame guids in HWChannel " + ct.InternalTypeName + " and " + guids[ct.TypeObjectId.ToString()];
                             }
                             else
                             {
-                                guids.Add(zct.TypeObjectId.ToString(), "HWChannel " + zct.InternalTypeName);
+                                guids.Add(ct.TypeObjectId.ToString(), "HWChannel " + ct.InternalTypeName);
                             }
                         }
                     }                    
@@ -251,18 +248,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 ", StructurePath: " + ft.StructurePath + ", Category: " + ft.CategoryName + ", Rev: " + ft.Version + ", Id: " + ft.TypeObjectId + "\n";
                             foreach (ISignalType st in ft.SignalTypeDescriptors)
                             {
-                                ISignalType zst = st;
-                                sfString += "\tSignal name: " + zst.Name + ", Desc: " + zst.Description + ", InternalTypeName: " + zst.InternalTypeName + ", Direction: " + zst.Direction.ToString() +
-                                    ", Visibility: " + zst.Visibility + ", Quantity: " + zst.Quantity + ", Id: " + zst.TypeObjectId + "\n";
+                                sfString += "\tSignal name: " + st.Name + ", Desc: " + st.Description + ", InternalTypeName: " + st.InternalTypeName + ", Direction: " + st.Direction.ToString() +
+                                    ", Visibility: " + st.Visibility + ", Quantity: " + st.Quantity + ", Id: " + st.TypeObjectId + "\n";
 
                                 //Collision check
-                                if (guids.ContainsKey(zst.TypeObjectId.ToString()))
+                                if (guids.ContainsKey(st.TypeObjectId.ToString()))
                                 {
-                                    collisionString += "\nSame guids in Signal " + zst.InternalTypeName + " and " + guids[zst.TypeObjectId.ToString()];
+                                    collisionString += "\nSame guids in Signal " + st.InternalTypeName + " and " + guids[st.TypeObjectId.ToString()];
                                 }
                                 else
                                 {
-                                    guids.Add(zst.TypeObjectId.ToString(), "Signal " + zst.InternalTypeName);
+                                    guids.Add(st.TypeObjectId.ToString(), "Signal " + st.InternalTypeName);
                                 }
                             }
                         }
@@ -272,18 +268,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 ", StructurePath: " + ft.StructurePath + ", Category: " + ft.CategoryName + ", Rev: " + ft.Version + ", Id: " + ft.TypeObjectId + "\n";
                             foreach (ISignalType st in ft.SignalTypeDescriptors)
                             {
-                                ISignalType zst = st;
-                                faString += "\tSignal name: " + zst.Name + ", Desc: " + zst.Description + ", InternalTypeName: " + zst.InternalTypeName + ", Direction: " + zst.Direction.ToString() +
-                                    ", Visibility: " + zst.Visibility + ", Quantity: " + zst.Quantity + ", Id: " + zst.TypeObjectId + "\n";
+                                faString += "\tSignal name: " + st.Name + ", Desc: " + st.Description + ", InternalTypeName: " + st.InternalTypeName + ", Direction: " + st.Direction.ToString() +
+                                    ", Visibility: " + st.Visibility + ", Quantity: " + st.Quantity + ", Id: " + st.TypeObjectId + "\n";
 
                                 //Collision check
-                                if (guids.ContainsKey(zst.TypeObjectId.ToString()))
+                                if (guids.ContainsKey(st.TypeObjectId.ToString()))
                                 {
-                                    collisionString += "\nSame guids in Signal " + zst.InternalTypeName + " and " + guids[zst.TypeObjectId.ToString()];
+                                    collisionString += "\nSame guids in Signal " + st.InternalTypeName + " and " + guids[st.TypeObjectId.ToString()];
                                 }
                                 else
                                 {
-                                    guids.Add(zst.TypeObjectId.ToString(), "Signal " + zst.InternalTypeName);
+                                    guids.Add(st.TypeObjectId.ToString(), "Signal " + st.InternalTypeName);
                                 }
                             }
                         }
@@ -301,18 +296,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     if (e.Nso.Kernel.PCMFrameVersion.Major > 2 || (e.Nso.Kernel.PCMFrameVersion.Major >= 2 && e.Nso.Kernel.PCMFrameVersion.Minor >= 4))
                     {
                         foreach (string missing in ((DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.CDSTypeDataDispatcher_v3)typeData).missingFBDescs)
-                        {
-                            string descExtra = missing;
-                            missingLocalizations += descExtra + "\n";
-                        }
+                            missingLocalizations += missing + "\n";
                     }
                     else
                     {
                         foreach (string missing in ((DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.CDSTypeDataDispatcher)typeData).missingFBDescs)
-                        {
-                            string descExtra = missing;
-                            missingLocalizations += descExtra + "\n";
-                        }
+                            missingLocalizations += missing + "\n";
                     }
 
                     // Controls docked Top are laid out in reverse of the order they are added, so

@@ -96,7 +96,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 if (productStatus != null)
                 {
                     string registrypd = productStatus.ToString();
-                    PCMToolMessage message = new PCMToolMessage(
+                    new PCMToolMessage(
                         string.Format(
                             "[{0}], Product status [{1}]",
                             Name,
@@ -116,7 +116,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 }
                 else
                 {
-                    PCMToolMessage message = new PCMToolMessage(
+                    new PCMToolMessage(
                         string.Format(
                             "Error reading installed connpack Product status for {0}",
                             Name),
@@ -148,7 +148,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 if (documentpath != null)
                 {
                     DocumentPathKeyValue = documentpath.ToString();
-                    PCMToolMessage message = new PCMToolMessage(
+                    new PCMToolMessage(
                         string.Format(
                             "[{0}], Installed Document Path [{1}]",
                             Name,
@@ -158,7 +158,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 else
                 {
                     // On failure the empty string is returned, and the next call tries again.
-                    PCMToolMessage message = new PCMToolMessage(
+                    new PCMToolMessage(
                         string.Format(
                             "Error reading installed connpack document path for {0}",
                             Name),
@@ -196,35 +196,35 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
             }
             catch (ArgumentException argEx)
             {
-                PCMToolMessage message = new PCMToolMessage(string.Format(
+                new PCMToolMessage(string.Format(
                     "[{0}] ReadRegistryValueForConpack ArgumentException {1}",
                     Name, argEx.StackTrace), Category.Warning);
                 val = null;
             }
             catch (ObjectDisposedException objEx)
             {
-                PCMToolMessage message = new PCMToolMessage(string.Format(
+                new PCMToolMessage(string.Format(
                     "[{0}] ReadRegistryValueForConpack ObjectDisposedException {1}",
                     Name, objEx.StackTrace), Category.Warning);
                 val = null;
             }
             catch (System.Security.SecurityException secEx)
             {
-                PCMToolMessage message = new PCMToolMessage(string.Format(
+                new PCMToolMessage(string.Format(
                     "[{0}] ReadRegistryValueForConpack SecurityException {1}",
                     Name, secEx.StackTrace), Category.Warning);
                 val = null;
             }
             catch (UnauthorizedAccessException uaEx)
             {
-                PCMToolMessage message = new PCMToolMessage(string.Format(
+                new PCMToolMessage(string.Format(
                     "[{0}] ReadRegistryValueForConpack UnauthorizedAccessException {1}",
                     Name,uaEx.StackTrace), Category.Warning);
                 val = null;
             }
             catch (System.IO.IOException ioEx)
             {
-                PCMToolMessage message = new PCMToolMessage(string.Format(
+                new PCMToolMessage(string.Format(
                     "[{0}] ReadRegistryValueForConpack IOException {1}",
                     Name,ioEx.StackTrace), Category.Warning);
                 val = null;

@@ -112,8 +112,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectType
                 string path = System.IO.Path.GetDirectoryName(GetType().Assembly.Location);
                 // Takes the name of the folder two levels above the assembly directory; this
                 // throws if the assembly sits too close to the drive root.
-                string parent = System.IO.Directory.GetParent(path).Parent.Name;
-                return parent;
+                return System.IO.Directory.GetParent(path).Parent.Name;
             }
         }
 
